@@ -1,0 +1,5 @@
+[System.Serializable]
+public class ConfirmEdit
+{
+	public string SecretCode;
+}

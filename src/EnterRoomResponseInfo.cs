@@ -1,0 +1,6 @@
+[System.Serializable]
+public class EnterRoomResponseInfo
+{
+	public string Server;
+	public RoomSettingsInfo Settings;
+}

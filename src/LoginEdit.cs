@@ -1,0 +1,6 @@
+[System.Serializable]
+public class LoginEdit
+{
+	public string Email;
+	public string Password;
+}

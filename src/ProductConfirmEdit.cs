@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ProductConfirmEdit
+{
+	public string ProductID;
+	public string Reciept;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ProductConfirmInfo
+{
+	public PlayerInfo PlayerInfo;
+	public string ProductId;
+}
