@@ -1,0 +1,7 @@
+public enum LogInFailReason
+{
+	ServerError,
+	WrongPass,
+	WrongToken,
+	EmailExists
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class PlayerInfo
+{
+	public string Id;
+	public string Name;
+	public int Money;
+}

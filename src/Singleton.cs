@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class Singleton<T> : MonoBehaviour where T : Singleton<T>
+{
+	public static T Instance { get; private set; }
+
+	protected void Awake ()
+	{
+		Instance = (T)this;
+	}
+
+	protected void OnDestroy ()
+	{
+		if (Instance == this)
+			Instance = null;
+	}
+}
