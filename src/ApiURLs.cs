@@ -23,6 +23,6 @@ public class ApiURLs
 	public static string BuyAppleProduct { get{return GetApiURL(buyApple);} }
 	static string GetApiURL (string endpointUrl)
 	{
-		return apiUrl + endpointUrl;
+		return PlayerPrefs.GetString ("ApiUrl", apiUrl) + endpointUrl;
 	}
 }

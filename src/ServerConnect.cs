@@ -146,7 +146,11 @@ public class ServerConnect : Singleton<ServerConnect>
 
 	public void ResendCode ()
 	{
-
+		var www = WWWRequest.Make (ApiURLs.ResendConfirm + restToken);
+		www.OnRequestErrorRaw (
+			badResult => Debug.LogFormat ("[API] WWW request error({0}) \nError:\n{1}", ApiURLs.ResendConfirm, badResult.error)
+		);
+		StartCoroutine (www.Send ());
 	}
 
 	public void RequestFreeChips (Action OnSuccess, Action<string> OnFail)
