@@ -3,10 +3,12 @@ using System.Collections;
 
 public class EchoTest : MonoBehaviour
 {
+	public string url = "wss://echo.websocket.org";
+
     // Use this for initialization
     IEnumerator Start()
     {
-        WebSocket w = new WebSocket(new System.Uri("wss://echo.websocket.org"));
+        WebSocket w = new WebSocket(new System.Uri(url));
         yield return StartCoroutine(w.Connect());
 
 		while (true)

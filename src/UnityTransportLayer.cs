@@ -4,6 +4,7 @@ using System.Text;
 
 public class UnityTransportLayer : MonoBehaviour
 {
+	public string url = "ws://eu.gameserver.example/v0/ws/YOUR_CLIENT_TOKEN";
 	int hostId;
     void Start()
     {
@@ -19,7 +20,7 @@ public class UnityTransportLayer : MonoBehaviour
         hostId = NetworkTransport.AddWebsocketHost(topology, 8888);
 
         byte error;
-        int connectRes = NetworkTransport.Connect(hostId, "ws://eu.gameserver.example/v0/ws/YOUR_CLIENT_TOKEN", 8888, 0, out error);
+        int connectRes = NetworkTransport.Connect(hostId, url, 8888, 0, out error);
     }
     void Update()
     {

@@ -23,12 +23,12 @@ public class WebSocket
 
 	public IEnumerator Connect ()
 	{
-		Receive ();
+		Task.Run (Receive);
 		while (error == null && socket.State < WebSocketState.Open)
 			yield return 0;
 	}
 
-	async void Receive ()
+	async Task Receive ()
 	{
 		try {
 			await socket.ConnectAsync (url, CancellationToken.None);
