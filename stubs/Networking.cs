@@ -1,5 +1,4 @@
-// Stand-in for Unity's low-level transport (UnityEngine.Networking), not the engine's: only what UnityTransportLayer
-// calls. Connect opens a websocket to the address at the port given; Receive hands back its events one at a time.
+// Stand-in for Unity's low-level transport: only what UnityTransportLayer calls, over the WebSocket replacement.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,11 +12,9 @@ namespace UnityEngine.Networking
 
 	public class ConnectionConfig
 	{
-		byte channels;
-
 		public byte AddChannel (QosType type)
 		{
-			return channels++;
+			return 0;
 		}
 	}
 

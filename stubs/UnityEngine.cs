@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine, not the engine: only the members that the client's scripts call, and the
-// player loop that Unity runs (Awake on AddComponent, Start, Update, coroutines, OnDestroy on Destroy).
+// Stand-in for the Unity engine: only what the client's scripts call, and the player loop that Unity runs.
 // Engine.Frame () runs one frame; Debug writes to the standard error.
 using System;
 using System.Collections;
@@ -20,8 +19,7 @@ namespace UnityEngine
 			foreach (var behaviour in behaviours.ToArray ()) {
 				if (!behaviour.started) {
 					behaviour.started = true;
-					var routine = behaviour.Call ("Start") as IEnumerator;
-					if (routine != null)
+					if (behaviour.Call ("Start") is IEnumerator routine)
 						behaviour.StartCoroutine (routine);
 				}
 				behaviour.Call ("Update");
@@ -34,8 +32,7 @@ namespace UnityEngine
 	{
 		public static void Destroy (Object obj)
 		{
-			var behaviour = obj as MonoBehaviour;
-			if (behaviour != null && Engine.behaviours.Remove (behaviour)) {
+			if (obj is MonoBehaviour behaviour && Engine.behaviours.Remove (behaviour)) {
 				behaviour.StopAllCoroutines ();
 				behaviour.Call ("OnDestroy");
 			}
@@ -61,8 +58,7 @@ namespace UnityEngine
 		internal object Call (string method)
 		{
 			try {
-				var info = GetType ().GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
-				return info == null ? null : info.Invoke (this, null);
+				return GetType ().GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke (this, null);
 			} catch (TargetInvocationException e) {
 				Debug.LogError (e.InnerException);
 				return null;
@@ -104,11 +100,7 @@ namespace UnityEngine
 		internal bool done;
 
 		internal bool Waiting {
-			get {
-				var coroutine = routine.Current as Coroutine;
-				var www = routine.Current as WWW;
-				return coroutine != null && !coroutine.done || www != null && !www.isDone;
-			}
+			get { return routine.Current is Coroutine c && !c.done || routine.Current is WWW www && !www.isDone; }
 		}
 
 		internal void Step ()
@@ -151,8 +143,7 @@ namespace UnityEngine
 
 		public static string GetString (string key, string defaultValue)
 		{
-			string value;
-			return values.TryGetValue (key, out value) ? value : defaultValue;
+			return values.TryGetValue (key, out var value) ? value : defaultValue;
 		}
 
 		public static void SetString (string key, string value)
@@ -179,7 +170,7 @@ namespace UnityEngine
 
 		public bool isDone { get { return loading.IsCompleted; } }
 
-		public WWW (string url) : this (url, null, new Dictionary<string, string> ())
+		public WWW (string url) : this (url, null, null)
 		{
 		}
 
@@ -187,11 +178,11 @@ namespace UnityEngine
 		{
 			this.url = url;
 			var request = new HttpRequestMessage (postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-			if (postData != null)
+			if (postData != null) {
 				request.Content = new ByteArrayContent (postData);
-			foreach (var header in headers)
-				if (!request.Headers.TryAddWithoutValidation (header.Key, header.Value) && request.Content != null)
+				foreach (var header in headers)
 					request.Content.Headers.TryAddWithoutValidation (header.Key, header.Value);
+			}
 			loading = Load (request);
 		}
 

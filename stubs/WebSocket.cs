@@ -1,5 +1,4 @@
-// Replacement for the client's outside WebSocket class, written from its callers over the BCL's ClientWebSocket:
-// Connect () yields until open or failed, received text waits for RecvString (), error tells of a failure or a close.
+// Replacement for the client's outside WebSocket class, written from its callers over the BCL's ClientWebSocket.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

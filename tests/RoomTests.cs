@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -93,6 +92,6 @@ public class RoomTests : ClientTest
 		Add<EchoTest> ().url = "ws://127.0.0.1:8889/v0/ws/" + token;
 		RunUntil (() => Log.Contains ("Received: {\"EventType\""));
 		Add<UnityTransportLayer> ().url = "ws://127.0.0.1/v0/ws/" + token;
-		RunUntil (() => Regex.IsMatch (Log, "^{\"EventType\"", RegexOptions.Multiline));
+		RunUntil (() => Log.Contains ("\n{\"EventType\""));
 	}
 }

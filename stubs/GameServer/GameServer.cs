@@ -1,5 +1,5 @@
 // Stand-in for the game's server, not the server: REST under /v0 and the room websocket, in memory.
-// Its billing check answers unpaid (402) unless a test sets Paid. Codes and tokens are written to the console.
+// Its billing answers unpaid (402) unless a test sets Paid.
 using System.Net.WebSockets;
 using System.Text;
 using Newtonsoft.Json;
@@ -63,7 +63,7 @@ public static class GameServer
 			Settings = new RoomSettingsInfo { SmallBlind = 5, BigBlind = 10, PlayersInRoomForGameStart = 2, MaxPlayersInRoom = 6 }
 		});
 		api.Map ("/ws/{token}", async (HttpContext context, string token) => {
-			var account = accounts.FirstOrDefault (a => a.Token == token);
+			var account = Find (token);
 			if (account == null || !context.WebSockets.IsWebSocketRequest) {
 				context.Response.StatusCode = 401;
 				return;
@@ -88,10 +88,14 @@ public static class GameServer
 		return app;
 	}
 
+	static Account Find (string token)
+	{
+		return accounts.FirstOrDefault (a => a.Token == token);
+	}
+
 	static IResult Player (string token, Func<Account, IResult> answer)
 	{
-		var account = accounts.FirstOrDefault (a => a.Token == token);
-		return account == null ? Results.Unauthorized () : answer (account);
+		return Find (token) is Account account ? answer (account) : Results.Unauthorized ();
 	}
 
 	static IResult NewCode (Account account)
