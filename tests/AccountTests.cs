@@ -25,7 +25,7 @@ public class AccountTests : ClientTest
 	}
 
 	[Fact]
-	public void ConfirmTakesOnlyTheLatestCode ()
+	public void ConfirmFailsOnAWrongCodeAndTakesTheResentOne ()
 	{
 		var email = Register (connect);
 		Assert.Equal (LogInFailReason.WrongPass, Reply ((ok, fail) => connect.ConfirmEmail ("wrong", ok, fail)));
