@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ApiURLs
 {
-	const string apiUrl = "http://eu.gameserver.example:8889/v0";
+	const string apiUrl = "https://eu.gameserver.example:8889/v0";
 	const string logIn = "/auth/";
 	const string register = "/register/";
 	const string getPlayerInfo = "/getMyInfo/";

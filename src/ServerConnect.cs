@@ -239,10 +239,16 @@ public class ServerConnect : Singleton<ServerConnect>
 				if (reason == LogInFailReason.WrongToken) {
 					OnNeedToLogIn ();
 				} else {
-					EnterRoom (UpdateRoomFUnc, UpdateRoomSettings, OnConnectionEstablished, OnConnectionLost, OnNeedToLogIn);
+					StartCoroutine (RetryAfter (1f, () => EnterRoom (UpdateRoomFUnc, UpdateRoomSettings, OnConnectionEstablished, OnConnectionLost, OnNeedToLogIn)));
 				}
 			}
 		);
+	}
+
+	IEnumerator RetryAfter (float seconds, Action retry)
+	{
+		yield return new WaitForSeconds (seconds);
+		retry ();
 	}
 
 	public void LeaveRoom ()

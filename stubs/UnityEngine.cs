@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: only what the client's scripts call, and the player loop that Unity runs.
-// Engine.Frame () runs one frame; Debug writes to the standard error.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -100,7 +99,7 @@ namespace UnityEngine
 		internal bool done;
 
 		internal bool Waiting {
-			get { return routine.Current is Coroutine c && !c.done || routine.Current is WWW www && !www.isDone; }
+			get { return routine.Current is Coroutine c && !c.done || routine.Current is WWW www && !www.isDone || routine.Current is WaitForSeconds wait && Time.time < wait.end; }
 		}
 
 		internal void Step ()
@@ -111,6 +110,16 @@ namespace UnityEngine
 				Debug.LogError (e);
 				done = true;
 			}
+		}
+	}
+
+	public class WaitForSeconds
+	{
+		internal readonly float end;
+
+		public WaitForSeconds (float seconds)
+		{
+			end = Time.time + seconds;
 		}
 	}
 

@@ -35,10 +35,16 @@ public class RoomTests : ClientTest
 	}
 
 	[Fact]
-	public void EnterWithoutATokenAsksToLogIn ()
+	public void EnterAsksToLogInWithoutATokenAndWaitsToRetryAnUnreachableServer ()
 	{
 		connect.LogOut ();
 		Assert.True (Enter (connect).needToLogIn);
+		Register (connect);
+		PlayerPrefs.SetString ("ApiUrl", "http://127.0.0.1:1/v0");
+		var end = DateTime.Now.AddSeconds (0.5);
+		Enter (connect);
+		RunUntil (() => DateTime.Now > end);
+		Assert.Equal (2, Log.Split ("request error").Length);
 	}
 
 	[Fact]

@@ -40,10 +40,10 @@ public static class GameServer
 				Info = new PlayerInfo { Id = Guid.NewGuid ().ToString ("N"), Name = edit.Name, Money = 1000 } };
 			accounts.Add (account);
 			NewCode (account);
-			return Results.Ok (new LoginResponseInfo { Response = "Registered", RESTToken = account.Token });
+			return Results.Ok (new LoginResponseInfo { RESTToken = account.Token });
 		});
 		api.MapPost ("/auth/", (LoginEdit edit) => accounts.FirstOrDefault (a => a.Email == edit.Email && a.Password == edit.Password) is Account account
-			? Results.Ok (new LoginResponseInfo { Response = "Logged in", RESTToken = account.Token }) : Results.Unauthorized ());
+			? Results.Ok (new LoginResponseInfo { RESTToken = account.Token }) : Results.Unauthorized ());
 		api.MapGet ("/getMyInfo/{token?}", (string token) => Player (token, a => Results.Ok (a.Info)));
 		api.MapPost ("/auth/confirmAuth/{token}", (string token, ConfirmEdit edit) =>
 			Player (token, a => a.Code == edit.SecretCode ? Results.Ok () : Results.StatusCode (403)));
@@ -60,7 +60,7 @@ public static class GameServer
 		}));
 		api.MapGet ("/enterRoom/{token}", (HttpRequest request, string token) => new EnterRoomResponseInfo {
 			Server = "ws://" + request.Host + "/v0/ws/" + token,
-			Settings = new RoomSettingsInfo { SmallBlind = 5, BigBlind = 10, PlayersInRoomForGameStart = 2, MaxPlayersInRoom = 6 }
+			Settings = new RoomSettingsInfo { SmallBlind = 5, BigBlind = 10 }
 		});
 		api.Map ("/ws/{token}", async (HttpContext context, string token) => {
 			var account = Find (token);
