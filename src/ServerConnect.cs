@@ -262,8 +262,7 @@ public class ServerConnect : Singleton<ServerConnect>
 
 	string FixJson (string src)
 	{
-		string result = src.Replace ("null", "0");
-		return result;
+		return src.Replace ("null", "0");
 	}
 
 	public IEnumerator TalkToServerCycle (string url, Action<RoomEventInfo> UpdateRoomFUnc, Action OnConnectionEstablished, Action<string> OnConnectionLost)
