@@ -16,12 +16,12 @@ public class RoomStateInfo
 	{
 		get
 		{
-			var emtpyRoom = new RoomStateInfo ();
-			emtpyRoom.Players = new List<RoomPlayerInfo> ();
+			var emptyRoom = new RoomStateInfo ();
+			emptyRoom.Players = new List<RoomPlayerInfo> ();
 			for (int i = 0; i < 6; i++) {
-				emtpyRoom.Players.Add (new RoomPlayerInfo ());
+				emptyRoom.Players.Add (new RoomPlayerInfo ());
 			}
-			return emtpyRoom;
+			return emptyRoom;
 		}
 	}
 }

@@ -272,8 +272,8 @@ public class ServerConnect : Singleton<ServerConnect>
 
 		roomSocket = new WebSocket (new System.Uri (url));
 		Debug.Log ("[ServerConnect] Connecting to websocket: " + url);
-		var socketCoroutie = roomSocket.Connect ();
-		yield return StartCoroutine (socketCoroutie);
+		var socketCoroutine = roomSocket.Connect ();
+		yield return StartCoroutine (socketCoroutine);
 
 		bool firstMessageRecieved = false;
 		while (true) {
@@ -308,7 +308,7 @@ public class ServerConnect : Singleton<ServerConnect>
 			yield return null;
 		}
 		roomSocket.Close ();
-		StopCoroutine (socketCoroutie);
+		StopCoroutine (socketCoroutine);
 		roomSocket = null;
 
 		if (!string.IsNullOrEmpty (talkToServerCycleError)) {
